@@ -730,9 +730,8 @@ namespace LanvaRo
 
                             int intChildCount = 0;
                             // The row count comes from the JSON array length, not from a count
-                            // field. This block sits inside the member loop, so the rows are
-                            // written once for every public field of the parent. With a parent of
-                            // 3 fields and 2 rows, 6 row blocks follow.
+                            // field. The rows are written once, at the parent's first field, and
+                            // the member loop ends there.
                             if (strJSONChildName != "")
                             {
                                 Object[] rows = aryJsAllData[strJSONChildName] as Object[];
@@ -758,7 +757,7 @@ namespace LanvaRo
                                 }
 
                             }
-
+                            break;
 
 
 
@@ -1812,11 +1811,11 @@ namespace LanvaRo
                                                 + fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytDay").GetValue(objData).ToString().PadLeft(2, '0');
                                             var timeInfo = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).GetType().GetField("sttTime");
                                             var timeData = timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
-                                            UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiMSec").GetValue(objData));
+                                            UInt16 ushiMSec = Convert.ToUInt16(timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiMSec").GetValue(timeData));
                                             szDispVcl = szDispVcl + " " + timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytHour").GetValue(timeData) + ":"
                                             + timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytMin").GetValue(timeData) + ":"
                                             + timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytSec").GetValue(timeData).ToString().PadLeft(2, '0') + "."
-                                            + ushiMSec.ToString().PadRight(3, '0');
+                                            + ushiMSec.ToString().PadLeft(3, '0');
 
                                         }
                                         else if (szFieldType.Equals("TKGITime"))
@@ -1824,11 +1823,11 @@ namespace LanvaRo
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
                                             var objData = new object();
                                             objData = fieldInfo.GetValue(objRP1);
-                                            UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiMSec").GetValue(objData));
+                                            UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1).GetType().GetField("ushiMSec").GetValue(objData));
                                             szDispVcl = fieldInfo.GetValue(objRP1).GetType().GetField("ubytHour").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                             + fieldInfo.GetValue(objRP1).GetType().GetField("ubytMin").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                             + fieldInfo.GetValue(objRP1).GetType().GetField("ubytSec").GetValue(objData).ToString().PadLeft(2, '0') + "."
-                                            + ushiMSec.ToString().PadRight(3, '0');
+                                            + ushiMSec.ToString().PadLeft(3, '0');
                                         }
                                         else if (szFieldType.Equals("TKGIDate"))
                                         {
@@ -1921,7 +1920,7 @@ namespace LanvaRo
                                     outValue = Encoding.UTF8.GetString(abyDynamic).Replace("\0", "").Trim();
                                 }
                                 strJson.Append("\"" + attributes[intDynamicFieldIdx].ToString() + "\":")
-                                .Append("\"" + outValue + "\"");
+                                .Append("\"" + outValue + "\",");
                             }
                         }
                     }
@@ -1929,8 +1928,7 @@ namespace LanvaRo
                 }
 
                 szJson = strJson.ToString();
-                // Removes the comma left by the last scalar field. A dynamic text value is
-                // appended without a comma, so the next field then follows it with no separator.
+                // Removes the comma left by the last field, a dynamic text value included.
                 if (strJson.ToString() != "" && strJson.ToString().EndsWith(","))
                 {
                     szJson = strJson.ToString().Substring(0, strJson.ToString().Length - 1);
@@ -2086,11 +2084,11 @@ namespace LanvaRo
                                                 + fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytDay").GetValue(objData).ToString().PadLeft(2, '0');
                                             var timeInfo = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).GetType().GetField("sttTime");
                                             var timeData = timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
-                                            UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiMSec").GetValue(objData));
+                                            UInt16 ushiMSec = Convert.ToUInt16(timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiMSec").GetValue(timeData));
                                             szDispVcl = szDispVcl + " " + timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytHour").GetValue(timeData) + ":"
                                             + timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytMin").GetValue(timeData) + ":"
                                             + timeInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytSec").GetValue(timeData).ToString().PadLeft(2, '0') + "."
-                                            + ushiMSec.ToString().PadRight(3, '0');
+                                            + ushiMSec.ToString().PadLeft(3, '0');
 
                                         }
                                         else if (szFieldType.Equals("TKGITime"))
@@ -2098,11 +2096,11 @@ namespace LanvaRo
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
                                             var objData = new object();
                                             objData = fieldInfo.GetValue(objRP1);
-                                            UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiMSec").GetValue(objData));
+                                            UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1).GetType().GetField("ushiMSec").GetValue(objData));
                                             szDispVcl = fieldInfo.GetValue(objRP1).GetType().GetField("ubytHour").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                             + fieldInfo.GetValue(objRP1).GetType().GetField("ubytMin").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                             + fieldInfo.GetValue(objRP1).GetType().GetField("ubytSec").GetValue(objData).ToString().PadLeft(2, '0') + "."
-                                            + ushiMSec.ToString().PadRight(3, '0');
+                                            + ushiMSec.ToString().PadLeft(3, '0');
                                         }
                                         else if (szFieldType.Equals("TKGIDate"))
                                         {
@@ -2195,7 +2193,7 @@ namespace LanvaRo
                                     outValue = Encoding.UTF8.GetString(abyDynamic).Replace("\0", "").Trim();
                                 }
                                 strJson.Append("\"" + attributes[intDynamicFieldIdx].ToString() + "\":")
-                                .Append("\"" + outValue + "\"");
+                                .Append("\"" + outValue + "\",");
                             }
                         }
                     }

@@ -1,0 +1,29 @@
+// Does the COM host's part and no more: creates LanvaRo.OTSWebQueryCOM, reads one JSON request from
+// standard input, calls the entry point named by the first argument and prints the reply.
+using System;
+
+namespace QueryHost
+{
+    class Program
+    {
+        static int Main(string[] args)
+        {
+            LanvaRo.OTSWebQueryCOM objQuery = new LanvaRo.OTSWebQueryCOM();
+            string strRequest = Console.In.ReadToEnd();
+            if (args.Length > 0 && args[0] == "GetJsonResult")
+            {
+                Console.WriteLine(objQuery.GetJsonResult(strRequest));
+            }
+            else if (args.Length > 0 && args[0] == "GetWebQueryResult")
+            {
+                Console.WriteLine(objQuery.GetWebQueryResult(strRequest));
+            }
+            else
+            {
+                Console.Error.WriteLine("usage: mono QueryHost.exe GetJsonResult|GetWebQueryResult < request.json");
+                return 2;
+            }
+            return 0;
+        }
+    }
+}
