@@ -8,20 +8,20 @@ namespace QueryHost
     {
         static int Main(string[] args)
         {
-            LanvaRo.OTSWebQueryCOM objQuery = new LanvaRo.OTSWebQueryCOM();
-            string strRequest = Console.In.ReadToEnd();
-            if (args.Length > 0 && args[0] == "GetJsonResult")
-            {
-                Console.WriteLine(objQuery.GetJsonResult(strRequest));
-            }
-            else if (args.Length > 0 && args[0] == "GetWebQueryResult")
-            {
-                Console.WriteLine(objQuery.GetWebQueryResult(strRequest));
-            }
-            else
+            if (args.Length == 0 || (args[0] != "GetJsonResult" && args[0] != "GetWebQueryResult"))
             {
                 Console.Error.WriteLine("usage: mono QueryHost.exe GetJsonResult|GetWebQueryResult < request.json");
                 return 2;
+            }
+            LanvaRo.OTSWebQueryCOM objQuery = new LanvaRo.OTSWebQueryCOM();
+            string strRequest = Console.In.ReadToEnd();
+            if (args[0] == "GetJsonResult")
+            {
+                Console.WriteLine(objQuery.GetJsonResult(strRequest));
+            }
+            else
+            {
+                Console.WriteLine(objQuery.GetWebQueryResult(strRequest));
             }
             return 0;
         }

@@ -152,7 +152,7 @@ namespace LanvaRo
                     parameters.GenerateExecutable = false;
                     parameters.GenerateInMemory = true;
                     parameters.ReferencedAssemblies.Add("System.dll");
-                    parameters.ReferencedAssemblies.Add(@"C:\OTSWebQueryCOM\StructList\EVTAVIKShareStruct4Parser.dll");
+                    parameters.ReferencedAssemblies.Add(ustrFStructPath + "EVTAVIKShareStruct4Parser.dll");
 
                     // Compile errors are collected into output, but nothing reads it. A failed
                     // compile surfaces only when CompiledAssembly is touched on the next line.
@@ -528,6 +528,10 @@ namespace LanvaRo
                             var h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
                             objType2nd = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objType2nd.GetType());
                             h.Free();
+                            if (szResult != "")
+                            {
+                                szResult += ",";
+                            }
                             szResult += "\"" + strJOSNName2nd + "\":{" + MemoryToJsonData(objType2nd, ref aryStream) + "}";
                             foreach (System.Reflection.MemberInfo k in objType2nd.GetType().GetMembers())
                             {
@@ -555,11 +559,11 @@ namespace LanvaRo
                                     string szData = "";
                                     for (int i = 0; i < intLen; i++)
                                     {
-                                        abyByte = new byte[Marshal.SizeOf(objTypeST1st)];
+                                        abyByte = new byte[Marshal.SizeOf(objTypeST2nd)];
                                         aryStream.Read(abyByte, 0, abyByte.Length);
 
                                         h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                                        objTypeST1st = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objTypeST1st.GetType());
+                                        objTypeST2nd = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objTypeST2nd.GetType());
                                         h.Free();
 
                                         szData += "{\"" + strJOSNChildName2nd + "\":{" + MemoryToJsonData(objTypeST2nd, ref aryStream) + "}}" + ",";
@@ -584,8 +588,8 @@ namespace LanvaRo
             }
             catch (Exception e)
             {
-                // The exception text is inserted as it is, without quotes or escaping.
-                szResult = "{\"Header\":{\"QueryException\":" + e.ToString() + "}";
+                // The exception text goes in as a JSON string.
+                szResult = "{\"Header\":{\"QueryException\":" + new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(e.ToString()) + "}}";
             }
             finally
             {
@@ -1085,8 +1089,8 @@ namespace LanvaRo
             catch (Exception e)
             {
                 // Same as GetWebQueryResult: the whole exception text, stack included, goes into
-                // the reply as it is.
-                szResult = "{\"Header\":{\"QueryException\":" + e.ToString() + "}";
+                // the reply as a JSON string.
+                szResult = "{\"Header\":{\"QueryException\":" + new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(e.ToString()) + "}}";
             }
             finally
             {

@@ -10,7 +10,7 @@ namespace LanvaRo.Tests
     // test output folder), the layouts compiled from StructList/ and the echo back end answering.
     public class GetJsonResultTests
     {
-        private static Dictionary<string, Object> Parse(string strJson)
+        internal static Dictionary<string, Object> Parse(string strJson)
         {
             return (Dictionary<string, Object>)new JavaScriptSerializer().DeserializeObject(strJson);
         }
