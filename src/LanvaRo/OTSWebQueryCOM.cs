@@ -20,6 +20,9 @@ namespace LanvaRo
         private Dictionary<string, Object> values;
         private string ustrFStructPath = string.Empty;
         private string ustrFSettingIniPath = @"c:\work\com\LanvaRo.INI";
+        // Layouts compiled so far, keyed by their source text. A loaded assembly is never unloaded,
+        // so each layout is compiled once and its assembly serves every later query.
+        private static Dictionary<string, CompilerResults> dicCompiledLayouts = new Dictionary<string, CompilerResults>();
         public OTSWebQueryCOM()
         {
             // The field starts empty, so every construction reads the layout directory from the
@@ -30,10 +33,8 @@ namespace LanvaRo
             }
         }
         /// <summary>
-        /// Pads to intLen characters with NULs. For example, "AB" with 22 gives "AB" plus 20 '\0'.
-        /// The check uses the Big5 byte count, but the padding counts characters, so multibyte text
-        /// pads beyond intLen bytes. Text already at or over intLen is returned unchanged, never
-        /// cut.
+        /// Pads with NULs to intLen Big5 bytes. For example, "AB" with 22 gives "AB" plus 20 '\0'.
+        /// Text already at or over intLen bytes is returned unchanged, never cut.
         /// </summary>
         private string FillBreakChar(string strData, int intLen)
         {
@@ -50,7 +51,7 @@ namespace LanvaRo
             {
 
                 StringBuilder builder = new StringBuilder(szRet);
-                builder.Append('\0', intLen - szRet.Length);
+                builder.Append('\0', intLen - len);
                 return builder.ToString();
             }
             else
@@ -154,15 +155,29 @@ namespace LanvaRo
                     parameters.ReferencedAssemblies.Add("System.dll");
                     parameters.ReferencedAssemblies.Add(ustrFStructPath + "EVTAVIKShareStruct4Parser.dll");
 
-                    // Compile errors are collected into output, but nothing reads it. A failed
-                    // compile surfaces only when CompiledAssembly is touched on the next line.
-                    CompilerResults results = provider.CompileAssemblyFromSource(parameters, source);
+                    CompilerResults results = null;
+                    lock (dicCompiledLayouts)
+                    {
+                        if (!dicCompiledLayouts.TryGetValue(source[0], out results))
+                        {
+                            results = provider.CompileAssemblyFromSource(parameters, source);
+                            if (!results.Errors.HasErrors)
+                            {
+                                dicCompiledLayouts[source[0]] = results;
+                            }
+                        }
+                    }
 
                     StringWriter output = new StringWriter();
 
                     foreach (CompilerError error in results.Errors)
                         if (!error.IsWarning)
                             output.WriteLine("{0}({1},{2}: error {3}: {4}", error.FileName, error.Line, error.Column, error.ErrorNumber, error.ErrorText);
+                    // A layout that fails to compile answers with its compile errors.
+                    if (results.Errors.HasErrors)
+                    {
+                        throw new Exception(output.ToString());
+                    }
 
                     var objTypes = results.CompiledAssembly.GetExportedTypes();
                     Type type = null;
@@ -364,7 +379,7 @@ namespace LanvaRo
                     oWebQuery.Timeout = 15000;
                     oWebQuery.MainSMName = @"Global\OTS_RQRP";
 
-                    // The account is padded to 22 characters and then Big5-encoded. The request
+                    // The account is padded with NULs to 22 Big5 bytes and sent Big5-encoded. The request
                     // length is passed as the byte count of aryReqData.
                     bool result = oWebQuery.WriteVariantWaitFor(2,
                     strSessionID,
@@ -645,13 +660,28 @@ namespace LanvaRo
                     parameters.ReferencedAssemblies.Add("System.dll");
                     parameters.ReferencedAssemblies.Add(ustrFStructPath + "EVTAVIKShareStruct4Parser.dll");
 
-                    CompilerResults results = provider.CompileAssemblyFromSource(parameters, source);
+                    CompilerResults results = null;
+                    lock (dicCompiledLayouts)
+                    {
+                        if (!dicCompiledLayouts.TryGetValue(source[0], out results))
+                        {
+                            results = provider.CompileAssemblyFromSource(parameters, source);
+                            if (!results.Errors.HasErrors)
+                            {
+                                dicCompiledLayouts[source[0]] = results;
+                            }
+                        }
+                    }
 
                     StringWriter output = new StringWriter();
 
                     foreach (CompilerError error in results.Errors)
                         if (!error.IsWarning)
                             output.WriteLine("{0}({1},{2}: error {3}: {4}", error.FileName, error.Line, error.Column, error.ErrorNumber, error.ErrorText);
+                    if (results.Errors.HasErrors)
+                    {
+                        throw new Exception(output.ToString());
+                    }
 
                     var objTypes = results.CompiledAssembly.GetExportedTypes();
                     Type type = null;
@@ -1366,12 +1396,10 @@ namespace LanvaRo
                     }
                     if (intDynamicFieldIdx > -1)
                     {
-                        // The length of the variable-length text is taken from bData, which holds
-                        // the network-order bytes the numeric branch just wrote for this same
-                        // member. The DynamicField member must therefore be an Int16, Int32 or
-                        // Int64 written in this pass. When nothing was written, bData is still the
-                        // empty array.
-                        Int32 intDynamicLen = IPAddress.NetworkToHostOrder(BitConverter.ToInt32(bData, 0));
+                        // The length of the variable-length text is this member's own JSON value,
+                        // which the numeric branch just wrote as an Int16, Int32 or Int64. The
+                        // DynamicField member must therefore be one of those integer fields.
+                        Int32 intDynamicLen = Convert.ToInt32(dtBody1[k.Name].ToString());
                         byte[] abyDynamicAdd = new byte[intDynamicLen];
 
                         // The attribute's ToString() names the JSON key whose text follows the
@@ -1631,10 +1659,9 @@ namespace LanvaRo
                     }
                     if (intDynamicFieldIdx > -1)
                     {
-                        // Same rule as the other overload: the byte count comes from the
-                        // big-endian bytes this member just wrote into bData, so the member has to
-                        // be one of the integer fields.
-                        Int32 intDynamicLen = IPAddress.NetworkToHostOrder(BitConverter.ToInt32(bData, 0));
+                        // Same rule as the other overload: the byte count is the JSON value this
+                        // member just wrote, so the member has to be one of the integer fields.
+                        Int32 intDynamicLen = Convert.ToInt32(dtBody1[k.Name].ToString());
                         byte[] abyDynamicAdd = new byte[intDynamicLen];
 
                         string outValue = dtBody1[attributes[intDynamicFieldIdx].ToString()].ToString();
@@ -1897,11 +1924,11 @@ namespace LanvaRo
                                     else
                                     {
                                         // Non-UTF16 text relies on the field struct's ToString()
-                                        // to give its text. Embedded NULs are removed, but quotes
-                                        // inside the text are not escaped.
+                                        // to give its text. Embedded NULs are removed; quotes and
+                                        // backslashes are escaped below.
                                         szDispVcl = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).ToString().Replace("\0", "");
                                     }
-                                    szDispVcl = "\"" + szDispVcl + "\",";
+                                    szDispVcl = "\"" + szDispVcl.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                                 }
                             }
                             strJson.Append("\"" + str + "\":")
@@ -1924,7 +1951,7 @@ namespace LanvaRo
                                     outValue = Encoding.UTF8.GetString(abyDynamic).Replace("\0", "").Trim();
                                 }
                                 strJson.Append("\"" + attributes[intDynamicFieldIdx].ToString() + "\":")
-                                .Append("\"" + outValue + "\",");
+                                .Append("\"" + outValue.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",");
                             }
                         }
                     }
@@ -2169,7 +2196,7 @@ namespace LanvaRo
                                     {
                                         szDispVcl = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).ToString().Replace("\0", "");
                                     }
-                                    szDispVcl = "\"" + szDispVcl + "\",";
+                                    szDispVcl = "\"" + szDispVcl.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                                 }
                             }
                             // Keeps the count member out of the output entirely, so no stray key
@@ -2197,7 +2224,7 @@ namespace LanvaRo
                                     outValue = Encoding.UTF8.GetString(abyDynamic).Replace("\0", "").Trim();
                                 }
                                 strJson.Append("\"" + attributes[intDynamicFieldIdx].ToString() + "\":")
-                                .Append("\"" + outValue + "\",");
+                                .Append("\"" + outValue.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",");
                             }
                         }
                     }

@@ -20,7 +20,7 @@ namespace PelveMex
             GetPrivateProfileStringW(string strSection
                                 , string strKey
                                 , string def
-                                , string retVal
+                                , [In, Out] char[] retVal
                                 , int intSize
                                 , string strFilePath);
 
@@ -103,15 +103,16 @@ namespace PelveMex
         // 讀取Section區域裡某個種類的Key值集合
         public static List<String> GetKeys(string strCategory, string iniFilePath)
         {
-            //宣告一個空字串
-            string sDKey = new string(' ', 32768);
+            // A space-filled char array, so the API writes the key names into a buffer of ours and
+            // not into a string.
+            char[] sDKey = new string(' ', 32768).ToCharArray();
 
             // A null key asks the API for every key name in the section, each one ending in a null
             // character.
             GetPrivateProfileStringW(strCategory, null, null, sDKey, 32768, iniFilePath);
 
             //轉字串
-            string strKeys = sDKey.ToString();
+            string strKeys = new string(sDKey);
 
             //將取得的key值，轉成List<string>型態
 

@@ -73,6 +73,10 @@ namespace LanvaRo.Tests
             Assert.Contains("\"Password\": \"****\"", strLog);
             Assert.Contains("\"FunctionID\": \"1001\"", strLog);
             Assert.DoesNotContain("secret", strLog);
+
+            // A second query on the same layout reuses the assembly compiled for the first.
+            new OTSWebQueryCOM().GetJsonResult(File.ReadAllText("GetJsonResult.json"));
+            Assert.Single(AppDomain.CurrentDomain.GetAssemblies(), objAssembly => objAssembly.GetType("ParentStructIn_1_Order") != null);
         }
 
         [Fact]
@@ -128,12 +132,12 @@ namespace LanvaRo.Tests
         [Fact]
         public void DynamicTextFollowsItsLengthAndTheRowCountFollowsTheParent()
         {
-            // On the wire: 8, "memo0001", "tail0001", the row count 2, then each row as 8, its Note,
-            // its aryMark. The Out types read each text field where the dynamic text went, and the
+            // On the wire: 8, "memo0001", "tail0001", the row count 2, then each row as 8 in two bytes,
+            // its Note, its aryMark. The Out types read each text field where the dynamic text went, and the
             // dynamic text from the bytes after the struct.
             Dictionary<string, Object> dicBody = QueryBody("F003", "{\"intMemoLen\":8,\"Memo\":\"memo0001\",\"aryTail\":\"tail0001\","
-                + "\"Rows\":[{\"intNoteLen\":8,\"Note\":\"note0001\",\"aryMark\":\"mark0001\"},"
-                + "{\"intNoteLen\":8,\"Note\":\"note0002\",\"aryMark\":\"mark0002\"}]}");
+                + "\"Rows\":[{\"shiNoteLen\":8,\"Note\":\"note0001\",\"aryMark\":\"mark0001\"},"
+                + "{\"shiNoteLen\":8,\"Note\":\"note0002\",\"aryMark\":\"mark0002\"}]}");
 
             Assert.Equal(8, dicBody["intMemoLen"]);
             Assert.Equal("memo0001", dicBody["aryTail"]);
@@ -141,7 +145,7 @@ namespace LanvaRo.Tests
             Object[] aryRows = (Object[])dicBody["Rows"];
             Assert.Equal(2, aryRows.Length);
             Dictionary<string, Object> dicRow = (Dictionary<string, Object>)aryRows[1];
-            Assert.Equal(8, dicRow["intNoteLen"]);
+            Assert.Equal(8, dicRow["shiNoteLen"]);
             Assert.Equal("note0002", dicRow["aryMark"]);
             Assert.Equal("mark0002", dicRow["Note"]);
             // The rows went out once: nothing follows them.

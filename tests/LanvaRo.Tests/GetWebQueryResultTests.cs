@@ -34,6 +34,10 @@ namespace LanvaRo.Tests
             Dictionary<string, Object> dicRow2 = (Dictionary<string, Object>)((Dictionary<string, Object>)aryRows2[0])["ChildStruct_Out2"];
             Assert.Equal("盤後定價", dicRow2["aryNote"]);
             Assert.Equal("14:30:00", dicRow2["sttAt"]);
+
+            // A second query on the same layout reuses the assembly compiled for the first.
+            new OTSWebQueryCOM().GetWebQueryResult(File.ReadAllText("GetWebQueryResult.json"));
+            Assert.Single(AppDomain.CurrentDomain.GetAssemblies(), objAssembly => objAssembly.GetType("ParentStruct_In") != null);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
-// Test layout: DynamicField texts with a field after them, the parent's row count and the rows.
+// Test layout: DynamicField texts, after an Int32 and an Int16 length, with a field after them, the
+// parent's row count and the rows.
 // The Out types read the parent in three blocks: its fields, its row count with the rows, and
 // whatever follows the rows.
 using System;
@@ -18,7 +19,7 @@ public struct ParentStructIn_1_Dyn
 public struct ChildStructIn_1_Rows
 {
     [DynamicField("Note")]
-    public Int32 intNoteLen;
+    public Int16 shiNoteLen;
     public FixedText8 aryMark;
 }
 
@@ -40,7 +41,7 @@ public struct ParentStructOut_2_Dyn
 public struct ChildStructOut_2_Rows
 {
     [DynamicField("Note")]
-    public Int32 intNoteLen;
+    public Int16 shiNoteLen;
     public FixedText8 aryMark;
 }
 
