@@ -379,8 +379,8 @@ namespace LanvaRo
                     oWebQuery.Timeout = 15000;
                     oWebQuery.MainSMName = @"Global\OTS_RQRP";
 
-                    // The account is padded with NULs to 22 Big5 bytes and sent Big5-encoded. The request
-                    // length is passed as the byte count of aryReqData.
+                    // The account is padded with NULs to 22 Big5 bytes and sent Big5-encoded. The
+                    // request length is passed as the byte count of aryReqData.
                     bool result = oWebQuery.WriteVariantWaitFor(2,
                     strSessionID,
                     strGateKeeperID,
