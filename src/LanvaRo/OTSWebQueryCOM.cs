@@ -74,13 +74,13 @@ namespace LanvaRo
         /// Logging failures are swallowed so they never change the query result. Writing with a new
         /// source may need rights to register it, and such errors vanish here too.
         /// </summary>
-        private void WriteEventLog(string ustrAComName, string ustrAExcetion)
+        private void WriteEventLog(string ustrAComName, string ustrAMessage)
         {
             try
             {
                 System.Diagnostics.EventLog dt1 = new System.Diagnostics.EventLog("Application");
                 dt1.Source = ustrAComName;
-                dt1.WriteEntry(ustrAExcetion, System.Diagnostics.EventLogEntryType.Error);
+                dt1.WriteEntry(ustrAMessage, System.Diagnostics.EventLogEntryType.Error);
                 dt1.Close();
                 dt1.Dispose();
             }
@@ -88,13 +88,13 @@ namespace LanvaRo
             {
             }
         }
-        private void WriteEventLog(string ustrAComName, string ustrAExcetion, System.Diagnostics.EventLogEntryType evtType)
+        private void WriteEventLog(string ustrAComName, string ustrAMessage, System.Diagnostics.EventLogEntryType evtType)
         {
             try
             {
                 System.Diagnostics.EventLog dt1 = new System.Diagnostics.EventLog("Application");
                 dt1.Source = ustrAComName;
-                dt1.WriteEntry(ustrAExcetion, evtType);
+                dt1.WriteEntry(ustrAMessage, evtType);
                 dt1.Close();
                 dt1.Dispose();
             }
@@ -182,16 +182,16 @@ namespace LanvaRo
                     var objTypes = results.CompiledAssembly.GetExportedTypes();
                     Type type = null;
                     Type typeST = null;
-                    string strJOSNName = "";
-                    string strJOSNChildName = "";
+                    string strJSONName = "";
+                    string strJSONChildName = "";
                     Object objBEGIN = null;
                     Object objBEGIN4 = null;
 
 
                     Type type1 = null;
                     Type typeST1 = null;
-                    string strJOSNName1 = "";
-                    string strJOSNChildName1 = "";
+                    string strJSONName1 = "";
+                    string strJSONChildName1 = "";
 
 
 
@@ -203,23 +203,23 @@ namespace LanvaRo
                         if (objTypes[i].Name == "ParentStruct_In" || objTypes[i].Name == "ParentStruct_In_1" || objTypes[i].Name == "ParentStruct1_In")
                         {
                             type = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                            strJOSNName = objTypes[i].Name;
+                            strJSONName = objTypes[i].Name;
                         }
                         if (objTypes[i].Name == "ChildStruct_In" || objTypes[i].Name == "ChildStruct_In1" || objTypes[i].Name == "ChildStruct1_In")
                         {
                             typeST = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                            strJOSNChildName = objTypes[i].Name;
+                            strJSONChildName = objTypes[i].Name;
                         }
 
                         if (objTypes[i].Name == "ParentStruct_In2" || objTypes[i].Name == "ParentStruct_In_2" || objTypes[i].Name == "ParentStruct2_In")
                         {
                             type1 = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                            strJOSNName1 = objTypes[i].Name;
+                            strJSONName1 = objTypes[i].Name;
                         }
                         if (objTypes[i].Name == "ChildStruct_In2" || objTypes[i].Name == "ChildStruct_In2" || objTypes[i].Name == "ChildStruct2_In")
                         {
                             typeST1 = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                            strJOSNChildName1 = objTypes[i].Name;
+                            strJSONChildName1 = objTypes[i].Name;
                         }
 
                     }
@@ -269,7 +269,7 @@ namespace LanvaRo
 
 
                         Dictionary<string, Object> aryJsAllData = values["Body"] as Dictionary<string, Object>;
-                        Dictionary<string, Object> aryJsStruct = aryJsAllData[strJOSNName] as Dictionary<string, Object>;
+                        Dictionary<string, Object> aryJsStruct = aryJsAllData[strJSONName] as Dictionary<string, Object>;
 
 
                         JsonToMemoryData(objBEGIN, aryJsStruct, ref memData);
@@ -296,7 +296,7 @@ namespace LanvaRo
 
                                 // The child rows are written straight after the parent's bytes,
                                 // one fixed-size block per row, in array order.
-                                Object[] rows = aryJsAllData[strJOSNChildName] as Object[];
+                                Object[] rows = aryJsAllData[strJSONChildName] as Object[];
                                 for (int j = 0; j < intChildCount; j++)
                                 {
                                     // A fresh zeroed row struct is used for every row, so bytes
@@ -330,7 +330,7 @@ namespace LanvaRo
 
 
                         Dictionary<string, Object> aryJsAllData = values["Body"] as Dictionary<string, Object>;
-                        Dictionary<string, Object> aryJsStruct = aryJsAllData[strJOSNName1] as Dictionary<string, Object>;
+                        Dictionary<string, Object> aryJsStruct = aryJsAllData[strJSONName1] as Dictionary<string, Object>;
 
 
                         JsonToMemoryData(objBEGIN2, aryJsStruct, ref memData);
@@ -353,7 +353,7 @@ namespace LanvaRo
                             if (intChildCount > 0)
                             {
 
-                                Object[] rows = aryJsAllData[strJOSNChildName1] as Object[];
+                                Object[] rows = aryJsAllData[strJSONChildName1] as Object[];
                                 for (int j = 0; j < intChildCount; j++)
                                 {
                                     abyByte = new byte[Marshal.SizeOf(objBEGIN3)];
@@ -399,14 +399,14 @@ namespace LanvaRo
                     {
                         Type type1st = null;
                         Type typeST1st = null;
-                        string strJOSNName1st = "";
-                        string strJOSNChildName1st = "";
+                        string strJSONName1st = "";
+                        string strJSONChildName1st = "";
                         Object objType1st = null;
                         Object objTypeST1st = null;
                         Type type2nd = null;
                         Type typeST2nd = null;
-                        string strJOSNName2nd = "";
-                        string strJOSNChildName2nd = "";
+                        string strJSONName2nd = "";
+                        string strJSONChildName2nd = "";
                         Object objType2nd = null;
                         Object objTypeST2nd = null;
 
@@ -418,27 +418,27 @@ namespace LanvaRo
                             if (objTypes[i].Name == "ParentStruct_Out" || objTypes[i].Name == "ParentStruct_Out_1" || objTypes[i].Name == "ParentStruct1_Out")
                             {
                                 type1st = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                                strJOSNName1st = objTypes[i].Name;
+                                strJSONName1st = objTypes[i].Name;
                             }
                             if (objTypes[i].Name == "ChildStruct_Out" || objTypes[i].Name == "ChildStruct_Out1" || objTypes[i].Name == "ChildStruct1_Out")
                             {
                                 typeST1st = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                                strJOSNChildName1st = objTypes[i].Name;
+                                strJSONChildName1st = objTypes[i].Name;
                             }
                             if (objTypes[i].Name == "ChildStruct_Out" || objTypes[i].Name == "ChildStruct_Out1" || objTypes[i].Name == "ChildStruct1_Out")
                             {
                                 typeST1st = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                                strJOSNChildName1st = objTypes[i].Name;
+                                strJSONChildName1st = objTypes[i].Name;
                             }
                             if (objTypes[i].Name == "ParentStruct_Out2" || objTypes[i].Name == "ParentStruct_Out_2" || objTypes[i].Name == "ParentStruct2_Out")
                             {
                                 type2nd = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                                strJOSNName2nd = objTypes[i].Name;
+                                strJSONName2nd = objTypes[i].Name;
                             }
                             if (objTypes[i].Name == "ChildStruct_Out2" || objTypes[i].Name == "ChildStruct_Out2" || objTypes[i].Name == "ChildStruct2_Out")
                             {
                                 typeST2nd = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                                strJOSNChildName2nd = objTypes[i].Name;
+                                strJSONChildName2nd = objTypes[i].Name;
                             }
 
                         }
@@ -482,7 +482,7 @@ namespace LanvaRo
                             // The parent's fields are emitted as a JSON object keyed by the struct
                             // type name. Rows are added afterwards as an array under the child
                             // type name.
-                            szResult += "\"" + strJOSNName1st + "\":{" + MemoryToJsonData(objType1st, ref aryStream) + "}";
+                            szResult += "\"" + strJSONName1st + "\":{" + MemoryToJsonData(objType1st, ref aryStream) + "}";
                             foreach (System.Reflection.MemberInfo k in objType1st.GetType().GetMembers())
                             {
                                 string str = k.Name.ToString();
@@ -531,7 +531,7 @@ namespace LanvaRo
                                     // at least one row was appended, so szData is never empty
                                     // here.
                                     szData = szData.Substring(0, szData.Length - 1);
-                                    szResult += ",\"" + strJOSNChildName1st + "\":[" + szData + "]";
+                                    szResult += ",\"" + strJSONChildName1st + "\":[" + szData + "]";
                                 }
                             }
                         }
@@ -547,7 +547,7 @@ namespace LanvaRo
                             {
                                 szResult += ",";
                             }
-                            szResult += "\"" + strJOSNName2nd + "\":{" + MemoryToJsonData(objType2nd, ref aryStream) + "}";
+                            szResult += "\"" + strJSONName2nd + "\":{" + MemoryToJsonData(objType2nd, ref aryStream) + "}";
                             foreach (System.Reflection.MemberInfo k in objType2nd.GetType().GetMembers())
                             {
                                 string str = k.Name.ToString();
@@ -581,14 +581,14 @@ namespace LanvaRo
                                         objTypeST2nd = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objTypeST2nd.GetType());
                                         h.Free();
 
-                                        szData += "{\"" + strJOSNChildName2nd + "\":{" + MemoryToJsonData(objTypeST2nd, ref aryStream) + "}}" + ",";
+                                        szData += "{\"" + strJSONChildName2nd + "\":{" + MemoryToJsonData(objTypeST2nd, ref aryStream) + "}}" + ",";
 
                                     }
                                     szData = szData.Substring(0, szData.Length - 1);
                                     // The second block's rows are keyed by the child type name
                                     // with an "s" appended, and each element wraps its fields in
                                     // an object keyed by the child type name.
-                                    szResult += ",\"" + strJOSNChildName2nd + "s\":[" + szData + "]";
+                                    szResult += ",\"" + strJSONChildName2nd + "s\":[" + szData + "]";
                                 }
                             }
                         }
