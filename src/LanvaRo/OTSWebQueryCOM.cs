@@ -216,7 +216,7 @@ namespace LanvaRo
                             type1 = results.CompiledAssembly.GetType(objTypes[i].FullName);
                             strJSONName1 = objTypes[i].Name;
                         }
-                        if (objTypes[i].Name == "ChildStruct_In2" || objTypes[i].Name == "ChildStruct_In2" || objTypes[i].Name == "ChildStruct2_In")
+                        if (objTypes[i].Name == "ChildStruct_In2" || objTypes[i].Name == "ChildStruct2_In")
                         {
                             typeST1 = results.CompiledAssembly.GetType(objTypes[i].FullName);
                             strJSONChildName1 = objTypes[i].Name;
@@ -425,17 +425,12 @@ namespace LanvaRo
                                 typeST1st = results.CompiledAssembly.GetType(objTypes[i].FullName);
                                 strJSONChildName1st = objTypes[i].Name;
                             }
-                            if (objTypes[i].Name == "ChildStruct_Out" || objTypes[i].Name == "ChildStruct_Out1" || objTypes[i].Name == "ChildStruct1_Out")
-                            {
-                                typeST1st = results.CompiledAssembly.GetType(objTypes[i].FullName);
-                                strJSONChildName1st = objTypes[i].Name;
-                            }
                             if (objTypes[i].Name == "ParentStruct_Out2" || objTypes[i].Name == "ParentStruct_Out_2" || objTypes[i].Name == "ParentStruct2_Out")
                             {
                                 type2nd = results.CompiledAssembly.GetType(objTypes[i].FullName);
                                 strJSONName2nd = objTypes[i].Name;
                             }
-                            if (objTypes[i].Name == "ChildStruct_Out2" || objTypes[i].Name == "ChildStruct_Out2" || objTypes[i].Name == "ChildStruct2_Out")
+                            if (objTypes[i].Name == "ChildStruct_Out2" || objTypes[i].Name == "ChildStruct2_Out")
                             {
                                 typeST2nd = results.CompiledAssembly.GetType(objTypes[i].FullName);
                                 strJSONChildName2nd = objTypes[i].Name;
