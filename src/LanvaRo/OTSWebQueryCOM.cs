@@ -1046,15 +1046,15 @@ namespace LanvaRo
                             var h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
                             objType3rd = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objType3rd.GetType());
                             h.Free();
-                            string szBuff2ndJson = "";
-                            szBuff2ndJson = MemoryToJsonData(objType3rd, strJSONChildName3rd, ref aryStream);
-                            if (szBuff2ndJson != "")
+                            string szBuff3rdJson = "";
+                            szBuff3rdJson = MemoryToJsonData(objType3rd, strJSONChildName3rd, ref aryStream);
+                            if (szBuff3rdJson != "")
                             {
-                                szResult += "," + szBuff2ndJson;
+                                szResult += "," + szBuff3rdJson;
                             }
                             else
                             {
-                                szResult = szResult + szBuff2ndJson;
+                                szResult = szResult + szBuff3rdJson;
                             }
                             foreach (System.Reflection.MemberInfo k in objType3rd.GetType().GetMembers())
                             {
