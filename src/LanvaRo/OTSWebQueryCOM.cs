@@ -184,8 +184,8 @@ namespace LanvaRo
                     Type typeST = null;
                     string strJSONName = "";
                     string strJSONChildName = "";
-                    Object objBEGIN = null;
-                    Object objBEGIN4 = null;
+                    Object objParentIn = null;
+                    Object objChildIn = null;
 
 
                     Type type1 = null;
@@ -227,40 +227,40 @@ namespace LanvaRo
                     // A missing parent layout sends an empty request body rather than failing.
                     if (type != null)
                     {
-                        objBEGIN = Activator.CreateInstance(type);
+                        objParentIn = Activator.CreateInstance(type);
 
                     }
                     if (typeST != null)
                     {
-                        objBEGIN4 = Activator.CreateInstance(typeST);
+                        objChildIn = Activator.CreateInstance(typeST);
 
                     }
-                    Object objBEGIN2 = null;
-                    Object objBEGIN3 = null;
+                    Object objParentIn2 = null;
+                    Object objChildIn2 = null;
 
                     if (type1 != null)
                     {
-                        objBEGIN2 = Activator.CreateInstance(type1);
+                        objParentIn2 = Activator.CreateInstance(type1);
 
                     }
                     if (typeST1 != null)
                     {
-                        objBEGIN3 = Activator.CreateInstance(typeST1);
+                        objChildIn2 = Activator.CreateInstance(typeST1);
 
                     }
                     MemoryStream memData = new MemoryStream();
 
 
 
-                    if (objBEGIN != null)
+                    if (objParentIn != null)
                     {
                         // A zero-filled buffer marshalled into the layout gives a default instance
                         // whose fixed-size arrays are allocated to their declared sizes. The text
                         // fields later rely on abyByte existing.
-                        byte[] abyByte = new byte[Marshal.SizeOf(objBEGIN)];
+                        byte[] abyByte = new byte[Marshal.SizeOf(objParentIn)];
 
                         GCHandle h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                        objBEGIN = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objBEGIN.GetType());
+                        objParentIn = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objParentIn.GetType());
 
                         h.Free();
 
@@ -272,13 +272,13 @@ namespace LanvaRo
                         Dictionary<string, Object> aryJsStruct = aryJsAllData[strJSONName] as Dictionary<string, Object>;
 
 
-                        JsonToMemoryData(objBEGIN, aryJsStruct, ref memData);
+                        JsonToMemoryData(objParentIn, aryJsStruct, ref memData);
 
-                        foreach (System.Reflection.MemberInfo k in objBEGIN.GetType().GetMembers())
+                        foreach (System.Reflection.MemberInfo k in objParentIn.GetType().GetMembers())
                         {
                             string str = k.Name.ToString();
 
-                            var field = objBEGIN.GetType().GetField(str);
+                            var field = objParentIn.GetType().GetField(str);
                             if (field == null)
                                 continue;
 
@@ -302,26 +302,26 @@ namespace LanvaRo
                                     // A fresh zeroed row struct is used for every row, so bytes
                                     // from one row never leak into the next row's fixed-width text
                                     // fields.
-                                    abyByte = new byte[Marshal.SizeOf(objBEGIN4)];
+                                    abyByte = new byte[Marshal.SizeOf(objChildIn)];
 
                                     h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                                    objBEGIN4 = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objBEGIN4.GetType());
+                                    objChildIn = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objChildIn.GetType());
                                     h.Free();
 
                                     Dictionary<string, Object> row = (Dictionary<string, Object>)rows[j];
-                                    JsonToMemoryData(objBEGIN4, row, ref memData);
+                                    JsonToMemoryData(objChildIn, row, ref memData);
                                 }
 
 
                             }
                         }
                     }
-                    if (objBEGIN2 != null)
+                    if (objParentIn2 != null)
                     {
-                        byte[] abyByte = new byte[Marshal.SizeOf(objBEGIN2)];
+                        byte[] abyByte = new byte[Marshal.SizeOf(objParentIn2)];
 
                         GCHandle h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                        objBEGIN2 = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objBEGIN2.GetType());
+                        objParentIn2 = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objParentIn2.GetType());
 
                         h.Free();
 
@@ -333,13 +333,13 @@ namespace LanvaRo
                         Dictionary<string, Object> aryJsStruct = aryJsAllData[strJSONName1] as Dictionary<string, Object>;
 
 
-                        JsonToMemoryData(objBEGIN2, aryJsStruct, ref memData);
+                        JsonToMemoryData(objParentIn2, aryJsStruct, ref memData);
 
-                        foreach (System.Reflection.MemberInfo k in objBEGIN2.GetType().GetMembers())
+                        foreach (System.Reflection.MemberInfo k in objParentIn2.GetType().GetMembers())
                         {
                             string str = k.Name.ToString();
 
-                            var field = objBEGIN2.GetType().GetField(str);
+                            var field = objParentIn2.GetType().GetField(str);
                             if (field == null)
                                 continue;
 
@@ -356,14 +356,14 @@ namespace LanvaRo
                                 Object[] rows = aryJsAllData[strJSONChildName1] as Object[];
                                 for (int j = 0; j < intChildCount; j++)
                                 {
-                                    abyByte = new byte[Marshal.SizeOf(objBEGIN3)];
+                                    abyByte = new byte[Marshal.SizeOf(objChildIn2)];
 
                                     h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                                    objBEGIN3 = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objBEGIN3.GetType());
+                                    objChildIn2 = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objChildIn2.GetType());
                                     h.Free();
 
                                     Dictionary<string, Object> row = (Dictionary<string, Object>)rows[j];
-                                    JsonToMemoryData(objBEGIN3, row, ref memData);
+                                    JsonToMemoryData(objChildIn2, row, ref memData);
                                 }
                             }
 
@@ -683,8 +683,8 @@ namespace LanvaRo
                     Type typeST = null;
                     string strJSONName = "";
                     string strJSONChildName = "";
-                    Object objBEGIN = null;
-                    Object objBEGIN4 = null;
+                    Object objParentIn = null;
+                    Object objChildIn = null;
 
 
                     for (int i = 0; i < objTypes.Length; i++)
@@ -721,12 +721,12 @@ namespace LanvaRo
 
                     if (type != null)
                     {
-                        objBEGIN = Activator.CreateInstance(type);
+                        objParentIn = Activator.CreateInstance(type);
 
                     }
                     if (typeST != null)
                     {
-                        objBEGIN4 = Activator.CreateInstance(typeST);
+                        objChildIn = Activator.CreateInstance(typeST);
 
                     }
 
@@ -734,12 +734,12 @@ namespace LanvaRo
 
 
 
-                    if (objBEGIN != null)
+                    if (objParentIn != null)
                     {
-                        byte[] abyByte = new byte[Marshal.SizeOf(objBEGIN)];
+                        byte[] abyByte = new byte[Marshal.SizeOf(objParentIn)];
 
                         GCHandle h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                        objBEGIN = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objBEGIN.GetType());
+                        objParentIn = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objParentIn.GetType());
 
                         h.Free();
                         Dictionary<string, Object> aryJsAllData = values["Body"] as Dictionary<string, Object>;
@@ -747,13 +747,13 @@ namespace LanvaRo
                         // The parent fields are read directly from "Body" itself, not from a
                         // nested object as in GetWebQueryResult. The child array is looked up by
                         // strJSONChildName within the same dictionary.
-                        JsonToMemoryData(objBEGIN, strJSONChildName, aryJsAllData, ref memData);
+                        JsonToMemoryData(objParentIn, strJSONChildName, aryJsAllData, ref memData);
 
-                        foreach (System.Reflection.MemberInfo k in objBEGIN.GetType().GetMembers())
+                        foreach (System.Reflection.MemberInfo k in objParentIn.GetType().GetMembers())
                         {
                             string str = k.Name.ToString();
 
-                            var field = objBEGIN.GetType().GetField(str);
+                            var field = objParentIn.GetType().GetField(str);
                             if (field == null)
                                 continue;
 
@@ -774,14 +774,14 @@ namespace LanvaRo
                                 {
                                     for (int j = 0; j < intChildCount; j++)
                                     {
-                                        abyByte = new byte[Marshal.SizeOf(objBEGIN4)];
+                                        abyByte = new byte[Marshal.SizeOf(objChildIn)];
 
                                         h = GCHandle.Alloc(abyByte, GCHandleType.Pinned);
-                                        objBEGIN4 = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objBEGIN4.GetType());
+                                        objChildIn = Marshal.PtrToStructure(h.AddrOfPinnedObject(), objChildIn.GetType());
                                         h.Free();
 
                                         Dictionary<string, Object> row = (Dictionary<string, Object>)rows[j];
-                                        JsonToMemoryData(objBEGIN4, row, ref memData);
+                                        JsonToMemoryData(objChildIn, row, ref memData);
                                     }
                                 }
 
