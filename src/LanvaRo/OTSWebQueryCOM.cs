@@ -1353,8 +1353,7 @@ namespace LanvaRo
                             if (!blnDateTime)
                             {
                                 var fieldValue = objRP1.GetType().GetField(szFieldName);
-                                var objData = new object();
-                                objData = fieldValue.GetValue(objRP1);
+                                var objData = fieldValue.GetValue(objRP1);
                                 // Text fields are structs that carry their fixed-size buffer in a
                                 // public "abyByte" array. That array's length is the width on the
                                 // wire.
@@ -1627,8 +1626,7 @@ namespace LanvaRo
                             if (!blnDateTime)
                             {
                                 var fieldValue = objRP1.GetType().GetField(szFieldName);
-                                var objData = new object();
-                                objData = fieldValue.GetValue(objRP1);
+                                var objData = fieldValue.GetValue(objRP1);
                                 byte[] abyAdd = (byte[])fieldValue.GetValue(objRP1).GetType().GetField("abyByte").GetValue(objData);
                                 Byte[] byA;
                                 string outValue = dtBody1[strLabelName].ToString();
@@ -1827,8 +1825,7 @@ namespace LanvaRo
                                             szDispVcl = "";
 
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).GetType().GetField("sttDate");
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
+                                            var objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
                                             UInt16 ushiYear = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiYear").GetValue(objData));
                                             // The year is big-endian. Month and day are single
                                             // bytes, zero-padded to two digits.
@@ -1847,8 +1844,7 @@ namespace LanvaRo
                                         else if (szFieldType.Equals("TKGITime"))
                                         {
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1);
+                                            var objData = fieldInfo.GetValue(objRP1);
                                             UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1).GetType().GetField("ushiMSec").GetValue(objData));
                                             szDispVcl = fieldInfo.GetValue(objRP1).GetType().GetField("ubytHour").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                             + fieldInfo.GetValue(objRP1).GetType().GetField("ubytMin").GetValue(objData).ToString().PadLeft(2, '0') + ":"
@@ -1858,8 +1854,7 @@ namespace LanvaRo
                                         else if (szFieldType.Equals("TKGIDate"))
                                         {
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1);
+                                            var objData = fieldInfo.GetValue(objRP1);
 
                                             UInt16 ushiYear = Convert.ToUInt16(fieldInfo.GetValue(objRP1).GetType().GetField("ushiYear").GetValue(objData));
                                             szDispVcl = IPAddress.NetworkToHostOrder((Int16)ushiYear).ToString().PadLeft(4, '0') + "/"
@@ -1871,8 +1866,7 @@ namespace LanvaRo
                                         if (szFieldType.Equals("TKGIShortTime"))
                                         {
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1);
+                                            var objData = fieldInfo.GetValue(objRP1);
 
                                             szDispVcl = fieldInfo.GetValue(objRP1).GetType().GetField("ubytHour").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                                 + fieldInfo.GetValue(objRP1).GetType().GetField("ubytMin").GetValue(objData).ToString().PadLeft(2, '0') + ":"
@@ -1886,8 +1880,7 @@ namespace LanvaRo
                                             szDispVcl = "";
 
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).GetType().GetField("sttDate");
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
+                                            var objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
                                             UInt16 ushiYear = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiYear").GetValue(objData));
                                             szDispVcl = IPAddress.NetworkToHostOrder((Int16)ushiYear).ToString().PadLeft(4, '0') + "/"
                                                 + fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytMon").GetValue(objData) + "/"
@@ -1909,8 +1902,7 @@ namespace LanvaRo
                                 if (!blnDateTime)
                                 {
                                     var fieldValue = objRP1.GetType().GetField(szFieldName);
-                                    var objData1 = new object();
-                                    objData1 = fieldValue.GetValue(objRP1);
+                                    var objData1 = fieldValue.GetValue(objRP1);
                                     byte[] abyAdd = (byte[])fieldValue.GetValue(objRP1).GetType().GetField("abyByte").GetValue(objData1);
                                     if (attributes.Length > 0 && intTextEncodingIdx > -1 && attributes[intTextEncodingIdx].ToString() == "UTF16")
                                     {
@@ -2102,8 +2094,7 @@ namespace LanvaRo
                                             szDispVcl = "";
 
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).GetType().GetField("sttDate");
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
+                                            var objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
                                             UInt16 ushiYear = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiYear").GetValue(objData));
                                             szDispVcl = IPAddress.NetworkToHostOrder((Int16)ushiYear).ToString().PadLeft(4, '0') + "/"
                                                 + fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytMon").GetValue(objData).ToString().PadLeft(2, '0') + "/"
@@ -2120,8 +2111,7 @@ namespace LanvaRo
                                         else if (szFieldType.Equals("TKGITime"))
                                         {
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1);
+                                            var objData = fieldInfo.GetValue(objRP1);
                                             UInt16 ushiMSec = Convert.ToUInt16(fieldInfo.GetValue(objRP1).GetType().GetField("ushiMSec").GetValue(objData));
                                             szDispVcl = fieldInfo.GetValue(objRP1).GetType().GetField("ubytHour").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                             + fieldInfo.GetValue(objRP1).GetType().GetField("ubytMin").GetValue(objData).ToString().PadLeft(2, '0') + ":"
@@ -2131,8 +2121,7 @@ namespace LanvaRo
                                         else if (szFieldType.Equals("TKGIDate"))
                                         {
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1);
+                                            var objData = fieldInfo.GetValue(objRP1);
 
                                             UInt16 ushiYear = Convert.ToUInt16(fieldInfo.GetValue(objRP1).GetType().GetField("ushiYear").GetValue(objData));
                                             szDispVcl = IPAddress.NetworkToHostOrder((Int16)ushiYear).ToString().PadLeft(4, '0') + "/"
@@ -2144,8 +2133,7 @@ namespace LanvaRo
                                         if (szFieldType.Equals("TKGIShortTime"))
                                         {
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName);
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1);
+                                            var objData = fieldInfo.GetValue(objRP1);
 
                                             szDispVcl = fieldInfo.GetValue(objRP1).GetType().GetField("ubytHour").GetValue(objData).ToString().PadLeft(2, '0') + ":"
                                                 + fieldInfo.GetValue(objRP1).GetType().GetField("ubytMin").GetValue(objData).ToString().PadLeft(2, '0') + ":"
@@ -2159,8 +2147,7 @@ namespace LanvaRo
                                             szDispVcl = "";
 
                                             var fieldInfo = objRP1.GetType().GetField(szFieldName).GetValue(objRP1).GetType().GetField("sttDate");
-                                            var objData = new object();
-                                            objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
+                                            var objData = fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1));
                                             UInt16 ushiYear = Convert.ToUInt16(fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ushiYear").GetValue(objData));
                                             szDispVcl = IPAddress.NetworkToHostOrder((Int16)ushiYear).ToString().PadLeft(4, '0') + "/"
                                                 + fieldInfo.GetValue(objRP1.GetType().GetField(szFieldName).GetValue(objRP1)).GetType().GetField("ubytMon").GetValue(objData) + "/"
@@ -2180,8 +2167,7 @@ namespace LanvaRo
                                 if (!blnDateTime)
                                 {
                                     var fieldValue = objRP1.GetType().GetField(szFieldName);
-                                    var objData1 = new object();
-                                    objData1 = fieldValue.GetValue(objRP1);
+                                    var objData1 = fieldValue.GetValue(objRP1);
                                     byte[] abyAdd = (byte[])fieldValue.GetValue(objRP1).GetType().GetField("abyByte").GetValue(objData1);
                                     if (attributes.Length > 0 && intTextEncodingIdx > -1 && attributes[intTextEncodingIdx].ToString() == "UTF16")
                                     {
