@@ -389,7 +389,7 @@ namespace LanvaRo
                     (uint)intJobID,
                     System.Convert.ToByte(1),
                     0,
-                    uint.Parse(aryReqData.Length.ToString()),
+                    (uint)aryReqData.Length,
                     System.Text.Encoding.GetEncoding("BIG5").GetBytes(FillBreakChar(strAccount, 22)),
                     strPassword,
                     aryReqData);
@@ -808,7 +808,7 @@ namespace LanvaRo
                     (uint)intJobID,
                     System.Convert.ToByte(1),
                     0,
-                    uint.Parse(aryReqData.Length.ToString()),
+                    (uint)aryReqData.Length,
                     System.Text.Encoding.GetEncoding("BIG5").GetBytes(FillBreakChar(strAccount, 22)),
                     strPassword,
                     aryReqData);
