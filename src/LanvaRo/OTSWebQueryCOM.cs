@@ -1134,7 +1134,6 @@ namespace LanvaRo
         /// </summary>
         private string JsonToMemoryData(Object objRP1, Dictionary<string, Object> aryAJsStruct, ref MemoryStream memData)
         {
-            string strRetStructName = "";
             try
             {
                 Dictionary<string, Object> dtBody1 = aryAJsStruct;
@@ -1169,10 +1168,6 @@ namespace LanvaRo
                     // nothing.
                     if (field.FieldType.BaseType == typeof(System.ValueType)) //如果不是值類型則略過
                     {
-                        if (strRetStructName.Equals(""))
-                        {
-                            strRetStructName = k.DeclaringType.Name.ToString();
-                        }
                         string strLabelName = k.Name.ToString();
 
                         if (field.FieldType == typeof(char))
@@ -1429,7 +1424,6 @@ namespace LanvaRo
         /// </summary>
         private string JsonToMemoryData(Object objRP1, string strAChildStructName, Dictionary<string, Object> aryAJsStruct, ref MemoryStream memData)
         {
-            string strRetStructName = "";
             try
             {
                 Dictionary<string, Object> dtBody1 = aryAJsStruct;
@@ -1461,10 +1455,6 @@ namespace LanvaRo
 
                     if (field.FieldType.BaseType == typeof(System.ValueType)) //如果不是值類型則略過
                     {
-                        if (strRetStructName.Equals(""))
-                        {
-                            strRetStructName = k.DeclaringType.Name.ToString();
-                        }
                         string strLabelName = k.Name.ToString();
 
                         if (field.FieldType == typeof(char))
@@ -1695,7 +1685,6 @@ namespace LanvaRo
         /// </summary>
         private string MemoryToJsonData(Object objRP1, ref MemoryStream memData)
         {
-            string strRetStructName = "";
             string szDispVcl = "";
             string szJson = "";
             try
@@ -1742,10 +1731,6 @@ namespace LanvaRo
 
                     if (field.FieldType.BaseType == typeof(System.ValueType)) //如果不是值類型則略過
                     {
-                        if (strRetStructName.Equals(""))
-                        {
-                            strRetStructName = k.DeclaringType.Name.ToString();
-                        }
 
                         if (str.ToLower().Equals("arychrpwd")
                             || str.ToLower().Equals("arychrnewpwd")
@@ -1962,7 +1947,6 @@ namespace LanvaRo
 
         private string MemoryToJsonData(Object objRP1, string strAChildStructName, ref MemoryStream memData)
         {
-            string strRetStructName = "";
             string szDispVcl = "";
             string szJson = "";
             try
@@ -2009,10 +1993,6 @@ namespace LanvaRo
 
                     if (field.FieldType.BaseType == typeof(System.ValueType)) //如果不是值類型則略過
                     {
-                        if (strRetStructName.Equals(""))
-                        {
-                            strRetStructName = k.DeclaringType.Name.ToString();
-                        }
 
                         if (str.ToLower().Equals("arychrpwd")
                             || str.ToLower().Equals("arychrnewpwd")
