@@ -276,7 +276,7 @@ namespace LanvaRo
 
                         foreach (System.Reflection.MemberInfo k in objParentIn.GetType().GetMembers())
                         {
-                            string str = k.Name.ToString();
+                            string str = k.Name;
 
                             var field = objParentIn.GetType().GetField(str);
                             if (field == null)
@@ -337,7 +337,7 @@ namespace LanvaRo
 
                         foreach (System.Reflection.MemberInfo k in objParentIn2.GetType().GetMembers())
                         {
-                            string str = k.Name.ToString();
+                            string str = k.Name;
 
                             var field = objParentIn2.GetType().GetField(str);
                             if (field == null)
@@ -480,7 +480,7 @@ namespace LanvaRo
                             szResult += "\"" + strJSONName1st + "\":{" + MemoryToJsonData(objType1st, ref aryStream) + "}";
                             foreach (System.Reflection.MemberInfo k in objType1st.GetType().GetMembers())
                             {
-                                string str = k.Name.ToString();
+                                string str = k.Name;
 
                                 var field = objType1st.GetType().GetField(str);
                                 if (field == null)
@@ -545,7 +545,7 @@ namespace LanvaRo
                             szResult += "\"" + strJSONName2nd + "\":{" + MemoryToJsonData(objType2nd, ref aryStream) + "}";
                             foreach (System.Reflection.MemberInfo k in objType2nd.GetType().GetMembers())
                             {
-                                string str = k.Name.ToString();
+                                string str = k.Name;
 
                                 var field = objType2nd.GetType().GetField(str);
                                 if (field == null)
@@ -751,7 +751,7 @@ namespace LanvaRo
 
                         foreach (System.Reflection.MemberInfo k in objParentIn.GetType().GetMembers())
                         {
-                            string str = k.Name.ToString();
+                            string str = k.Name;
 
                             var field = objParentIn.GetType().GetField(str);
                             if (field == null)
@@ -929,7 +929,7 @@ namespace LanvaRo
                             szResult += MemoryToJsonData(objType1st, strJSONChildName1st, ref aryStream);
                             foreach (System.Reflection.MemberInfo k in objType1st.GetType().GetMembers())
                             {
-                                string str = k.Name.ToString();
+                                string str = k.Name;
 
                                 var field = objType1st.GetType().GetField(str);
                                 if (field == null)
@@ -996,7 +996,7 @@ namespace LanvaRo
 
                             foreach (System.Reflection.MemberInfo k in objType2nd.GetType().GetMembers())
                             {
-                                string str = k.Name.ToString();
+                                string str = k.Name;
 
                                 var field = objType2nd.GetType().GetField(str);
                                 if (field == null)
@@ -1058,7 +1058,7 @@ namespace LanvaRo
                             }
                             foreach (System.Reflection.MemberInfo k in objType3rd.GetType().GetMembers())
                             {
-                                string str = k.Name.ToString();
+                                string str = k.Name;
 
                                 var field = objType3rd.GetType().GetField(str);
                                 if (field == null)
@@ -1155,7 +1155,7 @@ namespace LanvaRo
                             intDynamicFieldIdx = i;
                         }
                     }
-                    string str = k.Name.ToString();
+                    string str = k.Name;
 
                     var field = objRP1.GetType().GetField(str);
                     if (field == null)
@@ -1168,7 +1168,7 @@ namespace LanvaRo
                     // nothing.
                     if (field.FieldType.BaseType == typeof(System.ValueType)) //如果不是值類型則略過
                     {
-                        string strLabelName = k.Name.ToString();
+                        string strLabelName = k.Name;
 
                         if (field.FieldType == typeof(char))
                         {
@@ -1206,9 +1206,9 @@ namespace LanvaRo
                         }
                         else
                         {
-                            string szFieldName = k.Name.ToString();
+                            string szFieldName = k.Name;
 
-                            string szFieldType = field.FieldType.Name.ToString();
+                            string szFieldType = field.FieldType.Name;
                             bool blnDateTime = false;
                             if (szFieldType.Contains("TKGI"))
                             {
@@ -1445,7 +1445,7 @@ namespace LanvaRo
                             intDynamicFieldIdx = i;
                         }
                     }
-                    string str = k.Name.ToString();
+                    string str = k.Name;
 
                     var field = objRP1.GetType().GetField(str);
                     if (field == null)
@@ -1455,7 +1455,7 @@ namespace LanvaRo
 
                     if (field.FieldType.BaseType == typeof(System.ValueType)) //如果不是值類型則略過
                     {
-                        string strLabelName = k.Name.ToString();
+                        string strLabelName = k.Name;
 
                         if (field.FieldType == typeof(char))
                         {
@@ -1494,9 +1494,9 @@ namespace LanvaRo
                         }
                         else
                         {
-                            string szFieldName = k.Name.ToString();
+                            string szFieldName = k.Name;
 
-                            string szFieldType = field.FieldType.Name.ToString();
+                            string szFieldType = field.FieldType.Name;
                             bool blnDateTime = false;
                             if (szFieldType.Contains("TKGI"))
                             {
@@ -1710,7 +1710,7 @@ namespace LanvaRo
 
                     }
 
-                    string str = k.Name.ToString();
+                    string str = k.Name;
 
                     var field = objRP1.GetType().GetField(str);
                     if (field == null)
@@ -1745,7 +1745,7 @@ namespace LanvaRo
                         else
                         {
                             szDispVcl = "";
-                            string szLabelName = k.Name.ToString();
+                            string szLabelName = k.Name;
                             if (field.FieldType == typeof(char))
                             {
                                 szDispVcl = "char type";
@@ -1797,9 +1797,9 @@ namespace LanvaRo
                             }
                             else
                             {
-                                string szFieldName = k.Name.ToString();
+                                string szFieldName = k.Name;
 
-                                string szFieldType = field.FieldType.Name.ToString();
+                                string szFieldType = field.FieldType.Name;
                                 bool blnDateTime = false;
                                 if (szFieldType.Contains("TKGI"))
                                 {
@@ -1972,7 +1972,7 @@ namespace LanvaRo
 
                     }
 
-                    string str = k.Name.ToString();
+                    string str = k.Name;
 
                     var field = objRP1.GetType().GetField(str);
                     if (field == null)
@@ -2007,7 +2007,7 @@ namespace LanvaRo
                         else
                         {
                             szDispVcl = "";
-                            string szLabelName = k.Name.ToString();
+                            string szLabelName = k.Name;
                             if (field.FieldType == typeof(char))
                             {
                                 szDispVcl = "char type";
@@ -2061,9 +2061,9 @@ namespace LanvaRo
                             }
                             else
                             {
-                                string szFieldName = k.Name.ToString();
+                                string szFieldName = k.Name;
 
-                                string szFieldType = field.FieldType.Name.ToString();
+                                string szFieldType = field.FieldType.Name;
                                 bool blnDateTime = false;
                                 if (szFieldType.Contains("TKGI"))
                                 {
