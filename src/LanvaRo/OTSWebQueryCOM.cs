@@ -500,7 +500,7 @@ namespace LanvaRo
                                         // Wider counts arrive big-endian. For example, the bytes
                                         // 00 00 00 03 read on a little-endian host give 50331648,
                                         // and NetworkToHostOrder turns that back into 3.
-                                        intLen = IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objType1st.GetType().GetField(str).GetValue(objType1st)).ToString()));
+                                        intLen = IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objType1st.GetType().GetField(str).GetValue(objType1st))));
                                     }
 
                                 }
@@ -560,7 +560,7 @@ namespace LanvaRo
                                     }
                                     else
                                     {
-                                        intLen = IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objType2nd.GetType().GetField(str).GetValue(objType2nd)).ToString()));
+                                        intLen = IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objType2nd.GetType().GetField(str).GetValue(objType2nd))));
                                     }
 
                                 }
@@ -944,7 +944,7 @@ namespace LanvaRo
                                     }
                                     else
                                     {
-                                        intLen = IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objType1st.GetType().GetField(str).GetValue(objType1st)).ToString()));
+                                        intLen = IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objType1st.GetType().GetField(str).GetValue(objType1st))));
                                     }
 
                                 }
@@ -1011,7 +1011,7 @@ namespace LanvaRo
                                     }
                                     else
                                     {
-                                        intLen = IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objType2nd.GetType().GetField(str).GetValue(objType2nd)).ToString()));
+                                        intLen = IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objType2nd.GetType().GetField(str).GetValue(objType2nd))));
                                     }
 
                                 }
@@ -1073,7 +1073,7 @@ namespace LanvaRo
                                     }
                                     else
                                     {
-                                        intLen = IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objType3rd.GetType().GetField(str).GetValue(objType3rd)).ToString()));
+                                        intLen = IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objType3rd.GetType().GetField(str).GetValue(objType3rd))));
                                     }
 
                                 }
@@ -1724,7 +1724,7 @@ namespace LanvaRo
                         }
                         else
                         {
-                            IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objRP1.GetType().GetField(str).GetValue(objRP1)).ToString()));
+                            IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objRP1.GetType().GetField(str).GetValue(objRP1))));
                         }
 
                     }
@@ -1986,7 +1986,7 @@ namespace LanvaRo
                         }
                         else
                         {
-                            IPAddress.NetworkToHostOrder((Int32)Convert.ToUInt32((objRP1.GetType().GetField(str).GetValue(objRP1)).ToString()));
+                            IPAddress.NetworkToHostOrder(unchecked((Int32)Convert.ToInt64(objRP1.GetType().GetField(str).GetValue(objRP1))));
                         }
 
                     }

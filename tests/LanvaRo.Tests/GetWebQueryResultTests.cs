@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace LanvaRo.Tests
@@ -38,6 +39,24 @@ namespace LanvaRo.Tests
             // A second query on the same layout reuses the assembly compiled for the first.
             new OTSWebQueryCOM().GetWebQueryResult(File.ReadAllText("GetWebQueryResult.json"));
             Assert.Single(AppDomain.CurrentDomain.GetAssemblies(), objAssembly => objAssembly.GetType("ParentStruct_In") != null);
+        }
+
+        [Fact]
+        public void CountWhoseLowByteIsAbove127ComesBackWithAllItsRows()
+        {
+            // 200 is 00 00 00 C8 on the wire, which reads back as a negative Int32 before its byte
+            // order is turned.
+            string strRows = String.Join(",", new string[200].Select((strRow, intRow) => "{ \"arySymbol\": \"" + intRow + "\", \"lngQuantity\": " + intRow + " }"));
+            string strRequest = File.ReadAllText("GetWebQueryResult.json").Replace("\"intCount\": 2", "\"intCount\": 200");
+            strRequest = strRequest.Substring(0, strRequest.IndexOf('[') + 1) + strRows + strRequest.Substring(strRequest.IndexOf(']'));
+
+            Dictionary<string, Object> dicReply = GetJsonResultTests.Parse(new OTSWebQueryCOM().GetWebQueryResult(strRequest));
+
+            Dictionary<string, Object> dicBody = (Dictionary<string, Object>)dicReply["Body"];
+            Assert.Equal(200, ((Dictionary<string, Object>)dicBody["ParentStruct_Out"])["intCount"]);
+            Object[] aryRows = (Object[])dicBody["ChildStruct_Out"];
+            Assert.Equal(200, aryRows.Length);
+            Assert.Equal("199", ((Dictionary<string, Object>)aryRows[199])["arySymbol"]);
         }
 
         [Fact]
