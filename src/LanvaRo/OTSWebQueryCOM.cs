@@ -23,6 +23,22 @@ namespace LanvaRo
         // Layouts compiled so far, keyed by their source text. A loaded assembly is never unloaded,
         // so each layout is compiled once and its assembly serves every later query.
         private static Dictionary<string, CompilerResults> dicCompiledLayouts = new Dictionary<string, CompilerResults>();
+        private static CompilerResults CompileLayout(CSharpCodeProvider provider, CompilerParameters parameters, string[] source)
+        {
+            lock (dicCompiledLayouts)
+            {
+                CompilerResults results = null;
+                if (!dicCompiledLayouts.TryGetValue(source[0], out results))
+                {
+                    results = provider.CompileAssemblyFromSource(parameters, source);
+                    if (!results.Errors.HasErrors)
+                    {
+                        dicCompiledLayouts[source[0]] = results;
+                    }
+                }
+                return results;
+            }
+        }
         public OTSWebQueryCOM()
         {
             // The field starts empty, so every construction reads the layout directory from the
@@ -155,18 +171,7 @@ namespace LanvaRo
                     parameters.ReferencedAssemblies.Add("System.dll");
                     parameters.ReferencedAssemblies.Add(ustrFStructPath + "EVTAVIKShareStruct4Parser.dll");
 
-                    CompilerResults results = null;
-                    lock (dicCompiledLayouts)
-                    {
-                        if (!dicCompiledLayouts.TryGetValue(source[0], out results))
-                        {
-                            results = provider.CompileAssemblyFromSource(parameters, source);
-                            if (!results.Errors.HasErrors)
-                            {
-                                dicCompiledLayouts[source[0]] = results;
-                            }
-                        }
-                    }
+                    CompilerResults results = CompileLayout(provider, parameters, source);
 
                     StringWriter output = new StringWriter();
 
@@ -655,18 +660,7 @@ namespace LanvaRo
                     parameters.ReferencedAssemblies.Add("System.dll");
                     parameters.ReferencedAssemblies.Add(ustrFStructPath + "EVTAVIKShareStruct4Parser.dll");
 
-                    CompilerResults results = null;
-                    lock (dicCompiledLayouts)
-                    {
-                        if (!dicCompiledLayouts.TryGetValue(source[0], out results))
-                        {
-                            results = provider.CompileAssemblyFromSource(parameters, source);
-                            if (!results.Errors.HasErrors)
-                            {
-                                dicCompiledLayouts[source[0]] = results;
-                            }
-                        }
-                    }
+                    CompilerResults results = CompileLayout(provider, parameters, source);
 
                     StringWriter output = new StringWriter();
 
